@@ -293,6 +293,8 @@ public class GTLogoAndUpdater : MonoBehaviour
         m_dialog_label_one_text = base.transform.Find("Camera/update/dialog/label_3").GetComponent<UILabel>();
         m_dialog = base.transform.Find("Camera/update/dialog").gameObject;
         m_dialog_button = base.transform.Find("Camera/update/dialog/button").GetComponent<UITexture>();
+        m_dialog_button.GetComponent<GTUIEventDispatcher>().onPress = OnPressButton;
+        m_dialog_button.GetComponent<GTUIEventDispatcher>().onClick = OnClickButton;
         m_progress = base.transform.Find("Camera/update/progress").gameObject;
         m_progress_texture = base.transform.Find("Camera/update/progress/progress").GetComponent<UITexture>();
 

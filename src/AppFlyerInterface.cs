@@ -1,0 +1,7 @@
+public class AppFlyerInterface
+{
+    public static void init()
+    {
+        GTLogoAndUpdater.GetAndroidActivity().Call("initAppsFlyer");
+    }
+}

@@ -1,0 +1,9 @@
+public class GTUIManagerBase
+{
+    public enum screenMode
+    {
+        normal,
+        maxScreen,
+        iPhoneX
+    }
+}
