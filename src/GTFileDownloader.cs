@@ -11,8 +11,6 @@ public class GTFileDownloader
 {
     public class FileInfos
     {
-        public string url;
-        public string path;
         public int size;
         public int size_wrote;
     }
@@ -25,13 +23,11 @@ public class GTFileDownloader
     public static void DonwloadFileToPath(string url, string path, int size, string md5, FileCallback onWrite, FileCallback onComplete, FileCallback onError)
     {
         FileInfos info = new FileInfos();
-        info.url = url;
-        info.path = path;
         info.size = size;
         info.size_wrote = 0;
         s_cancel = new CancellationTokenSource();
         CancellationToken cancel = s_cancel.Token;
-        Thread thread = new Thread(() => Download(info, md5, cancel, onWrite, onComplete, onError));
+        Thread thread = new Thread(() => Download(url, path, md5, info, cancel, onWrite, onComplete, onError));
         thread.IsBackground = true;
         thread.Start();
     }
@@ -44,12 +40,12 @@ public class GTFileDownloader
         }
     }
 
-    private static void Download(FileInfos info, string md5, CancellationToken cancel, FileCallback onWrite, FileCallback onComplete, FileCallback onError)
+    private static void Download(string url, string path, string md5, FileInfos info, CancellationToken cancel, FileCallback onWrite, FileCallback onComplete, FileCallback onError)
     {
         try
         {
-            using (Stream input = s_http.GetStreamAsync(info.url, cancel).Result)
-            using (FileStream output = File.Create(info.path))
+            using (Stream input = s_http.GetStreamAsync(url, cancel).Result)
+            using (FileStream output = File.Create(path))
             {
                 byte[] buffer = new byte[64 * 1024];
                 int read;
@@ -61,13 +57,13 @@ public class GTFileDownloader
                 }
             }
             string hash;
-            using (FileStream file = File.OpenRead(info.path))
+            using (FileStream file = File.OpenRead(path))
             {
                 hash = Convert.ToHexString(MD5.HashData(file));
             }
             if (!string.Equals(hash, md5, StringComparison.OrdinalIgnoreCase))
             {
-                GTDebug.LogError("md5 mismatch:" + info.url + ",md5=" + hash + ",expected=" + md5);
+                GTDebug.LogError("md5 mismatch:" + url + ",md5=" + hash + ",expected=" + md5);
                 onError(info);
                 return;
             }
@@ -77,7 +73,7 @@ public class GTFileDownloader
         {
             if (!cancel.IsCancellationRequested)
             {
-                GTDebug.LogError("download failed:" + info.url + ",error=" + e.GetBaseException().Message);
+                GTDebug.LogError("download failed:" + url + ",error=" + e.GetBaseException().Message);
                 onError(info);
             }
         }

@@ -90,8 +90,6 @@ namespace UnityEngine
                     return versionName;
                 case "Dispatch":
                     return (string)args[0] == "GetLVL" ? lvlKey : null;
-                case "isIosObsaLiaAppStore":
-                    return false;
             }
             return null;
         }

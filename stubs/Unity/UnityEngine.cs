@@ -32,11 +32,6 @@ namespace UnityEngine
             transform = AddComponent<Transform>();
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public bool activeInHierarchy
         {
             get { return m_active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
