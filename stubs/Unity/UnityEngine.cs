@@ -598,23 +598,19 @@ namespace UnityEngine
     {
     }
 
-    // nothing is drawn here: a texture keeps its pixels
+    // nothing is drawn here
     public class Texture2D : Texture
     {
-        private Color[] m_pixels;
-
         public Texture2D(int width, int height)
         {
-            m_pixels = new Color[width * height];
         }
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
         }
 
         public void SetPixels(Color[] colors)
         {
-            m_pixels = colors;
         }
 
         public void Apply()
