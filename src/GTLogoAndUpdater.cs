@@ -542,6 +542,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         if (MallocUnZipBuffer(unZipBufflen) == false)
         {
             Debug.LogError("can't malloc memery");
+            m_to_request = true;
             yield break;
         }
 
@@ -550,6 +551,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         {
             Debug.LogError(string.Format("open zip archive : {0} failed!", apk));
             FreeUnZipBuffer();
+            m_to_request = true;
             yield break;
         }
         if (GotoFirstFileInZipArchive(zip) == false)
@@ -557,6 +559,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             Debug.LogError(string.Format("goto first file failed!", ""));
             CloseZipArchive(zip);
             FreeUnZipBuffer();
+            m_to_request = true;
             yield break;
         }
 
@@ -692,6 +695,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         if (MallocUnZipBuffer(unZipBufflen) == false)
         {
             Debug.LogError("can't malloc memery");
+            m_extract_failed = true;
             yield break;
         }
 
@@ -700,6 +704,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         {
             Debug.LogError(string.Format("open zip archive : {0} failed!", path));
             FreeUnZipBuffer();
+            m_extract_failed = true;
             yield break;
         }
         if (GotoFirstFileInZipArchive(zip) == false)
@@ -707,6 +712,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             Debug.LogError(string.Format("goto first file failed!", ""));
             CloseZipArchive(zip);
             FreeUnZipBuffer();
+            m_extract_failed = true;
             yield break;
         }
 
@@ -841,9 +847,9 @@ public class GTLogoAndUpdater : MonoBehaviour
             request.Timeout = 2000;
 
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            Stream myResponseStream = response.GetResponseStream();
-            StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8"));
+            using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+            using Stream myResponseStream = response.GetResponseStream();
+            using StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8"));
             string retString = myStreamReader.ReadToEnd();
             myStreamReader.Close();
             myResponseStream.Close();
@@ -1229,6 +1235,7 @@ public class GTLogoAndUpdater : MonoBehaviour
     /// </summary>
     private bool m_error = false;
     private bool m_error_download = false;
+    private bool m_extract_failed = false;
     private bool m_retry = false;
     private bool m_update = false;
     private bool m_update_program = false;
@@ -1342,7 +1349,7 @@ public class GTLogoAndUpdater : MonoBehaviour
                 }
                 catch (Exception ex)
                 {
-                    GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory child error=" + ex.ToString() + ",path=" + infos.ToString());
+                    GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory child error=" + ex.ToString() + ",path=" + info.FullName);
                 }
             }
             try
@@ -1351,7 +1358,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             }
             catch (Exception ex1)
             {
-                GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory error=" + ex1.ToString() + ",path=" + infos.ToString());
+                GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory error=" + ex1.ToString() + ",path=" + path);
             }
         }
     }
@@ -1383,7 +1390,11 @@ public class GTLogoAndUpdater : MonoBehaviour
         int size = 0;
         if (m_need_full_res)
         {
-            m_size_total = (int)(m_packages[m_packages.Count - 1]["size_full"]);
+            for (int i = 0; i < m_packages.Count; ++i)
+            {
+                size = size + (int)(m_packages[i]["size_full"]);
+            }
+            m_size_total = size;
         }
         else
         {
@@ -1556,7 +1567,13 @@ public class GTLogoAndUpdater : MonoBehaviour
         Debug.Log("开始解压！！！！！！！！！！");
         ZSInterface.Dispatch(ZSInterface.SdkFuncID.Second_Site_Extract_Begin);
 
+        m_extract_failed = false;
         yield return StartCoroutine(ExtractResPackage(path));
+        if (m_extract_failed)
+        {
+            m_error_download = true;
+            yield break;
+        }
         m_res_version = version;
         WriteResVersion(version);
 
@@ -1626,7 +1643,7 @@ public class GTLogoAndUpdater : MonoBehaviour
                 {
                     if (m_downloading_index > i)
                     {
-                        int package_size = (int)(m_packages[i]["size_update"]);
+                        int package_size = (int)(m_packages[i][m_need_full_res ? "size_full" : "size_update"]);
                         downloaded = downloaded + package_size;
                     }
                     else
@@ -1763,6 +1780,11 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         if (m_retry)
         {
+            if (m_downloading_index >= 0)
+            {
+                DownloadPackage(m_downloading_index);
+                return;
+            }
             m_update = false;
             m_to_download_ok = true;
         }
@@ -1982,7 +2004,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         float height = Screen.height;
         float scale = 1;
 
-        if ((Screen.width / Screen.height >= 1.9f && Screen.width / Screen.height <= 2.1f) || (Screen.height / Screen.width >= 1.9f && Screen.height / Screen.width <= 2.1f))
+        if ((width / height >= 1.9f && width / height <= 2.1f) || (height / width >= 1.9f && height / width <= 2.1f))
         {
             float m_scaleScreen = 1;
             int temp_max = Screen.height >= Screen.width ? Screen.width : Screen.height;

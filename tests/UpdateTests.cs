@@ -128,26 +128,41 @@ public class UpdateTests
     }
 
     [Fact]
-    public void APackageThatFailsToDownloadOrToMatchItsMd5ShowsTheDownloadErrorDialog()
+    public void APackageThatFailsToDownloadToMatchItsMd5OrToOpenShowsTheDownloadErrorDialogWhoseButtonRetries()
     {
-        foreach (bool gone in new[] { true, false })
+        foreach (string fault in new[] { "gone", "md5", "not a zip" })
         {
             using (Play play = new Play())
             {
                 play.Serve();
                 Play.Zip(play.served + "/1.8.1.zip", "db/a.db", "a");
+                byte[] package = File.ReadAllBytes(play.served + "/1.8.1.zip");
+                if (fault == "not a zip")
+                {
+                    File.WriteAllText(play.served + "/1.8.1.zip", "not a zip");
+                }
                 play.Start();
                 Assert.True(play.Until(Button + "Update"));
-                File.Delete(play.served + "/1.8.1.zip");
-                if (!gone)
+                if (fault != "not a zip")
+                {
+                    File.Delete(play.served + "/1.8.1.zip");
+                }
+                if (fault == "md5")
                 {
                     Play.Zip(play.served + "/1.8.1.zip", "db/a.db", "changed");
                 }
                 play.Tap();
                 Assert.True(play.Until("[Camera/update/dialog/label_3] The download failed. Check the network and retry."));
                 Assert.False(File.Exists(play.storage + "/db/a.db"));
-                play.Tap();
-                Assert.Equal("defenders", play.End());
+                Assert.Equal("1.8.0", File.ReadAllText(play.storage + "/res_version.txt"));
+                if (fault != "not a zip")
+                {
+                    File.WriteAllBytes(play.served + "/1.8.1.zip", package);
+                    play.Tap();
+                    Assert.Equal("defenders", play.End());
+                    Assert.Equal("a", File.ReadAllText(play.storage + "/db/a.db"));
+                    Assert.Equal("1.8.1", File.ReadAllText(play.storage + "/res_version.txt"));
+                }
             }
         }
     }
