@@ -206,7 +206,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         AppFlyerInterface.init();
 
         // 保持屏幕常亮
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		
         if(m_ShowIad)   showBanner();
@@ -353,13 +353,13 @@ public class GTLogoAndUpdater : MonoBehaviour
         m_dialog_label_title.text = Localization.Get("LABEL_0");
         switch (GetNetState())
         {
-            case global::GTLogoAndUpdater.NetState.Wifi:
+            case NetState.Wifi:
                 m_dialog_label_netstate.text = Localization.Get("LABEL_2_WIFI");
                 break;
-            case global::GTLogoAndUpdater.NetState.Mobile:
+            case NetState.Mobile:
                 m_dialog_label_netstate.text = Localization.Get("LABEL_2_MOBILE");
                 break;
-            case global::GTLogoAndUpdater.NetState.None:
+            case NetState.None:
                 m_dialog_label_netstate.text = string.Empty;
                 break;
         }
@@ -547,7 +547,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         }
 
         System.IntPtr zip = OpenZipArchive(apk);
-        if (zip == (System.IntPtr)0)
+        if (zip == System.IntPtr.Zero)
         {
             Debug.LogError(string.Format("open zip archive : {0} failed!", apk));
             FreeUnZipBuffer();
@@ -567,7 +567,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         Application.targetFrameRate = 120;
 
         ulong filenum = 0, filepos = 0, extraSize = 0, extraSizeAll = 0;
-        System.IntPtr filepath = (System.IntPtr)0;
+        System.IntPtr filepath = System.IntPtr.Zero;
         List<ZipFileData> filelist = new List<ZipFileData>();
 
         int count = 0;
@@ -700,7 +700,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         }
 
         System.IntPtr zip = OpenZipArchive(path);
-        if (zip == (System.IntPtr)0)
+        if (zip == System.IntPtr.Zero)
         {
             Debug.LogError(string.Format("open zip archive : {0} failed!", path));
             FreeUnZipBuffer();
@@ -722,7 +722,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         Application.targetFrameRate = 120;
 
         ulong filenum = 0, filepos = 0, extraSize = 0, extraSizeAll = 0;
-        System.IntPtr filepath = (System.IntPtr)0;
+        System.IntPtr filepath = System.IntPtr.Zero;
         List<ZipFileData> filelist = new List<ZipFileData>();
 
         int count = 0;
@@ -1369,8 +1369,8 @@ public class GTLogoAndUpdater : MonoBehaviour
         m_packages.Sort(
             delegate(JsonData a, JsonData b)
             {
-                string str_a = (string)(((JsonData)a)["version"]);
-                string str_b = (string)(((JsonData)b)["version"]);
+                string str_a = (string)(a["version"]);
+                string str_b = (string)(b["version"]);
                 string[] aver = str_a.Split('.');
                 string[] bver = str_b.Split('.');
                 for (int i = 0; i < 3; i++)
@@ -1883,13 +1883,13 @@ public class GTLogoAndUpdater : MonoBehaviour
                     {
                         switch (GetNetState())
                         {
-                            case global::GTLogoAndUpdater.NetState.Wifi:
+                            case NetState.Wifi:
                                 m_dialog_label_netstate.text = Localization.Get("LABEL_2_WIFI");
                                 break;
-                            case global::GTLogoAndUpdater.NetState.Mobile:
+                            case NetState.Mobile:
                                 m_dialog_label_netstate.text = Localization.Get("LABEL_2_MOBILE");
                                 break;
-                            case global::GTLogoAndUpdater.NetState.None:
+                            case NetState.None:
                                 m_dialog_label_netstate.text = string.Empty;
                                 break;
                         }
