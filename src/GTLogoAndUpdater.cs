@@ -1957,8 +1957,8 @@ public class GTLogoAndUpdater : MonoBehaviour
         WWW www = new WWW(url);
 
         GTDebug.LogError("提示请求PHP地址,文本有问题在浏览器输入:" + url);
-        float time_begintime_begin = Time.realtimeSinceStartup;
-        while (!www.isDone && Time.realtimeSinceStartup - time_begintime_begin <= 5f)
+        float time_begin = Time.realtimeSinceStartup;
+        while (!www.isDone && Time.realtimeSinceStartup - time_begin <= 5f)
         {
             yield return 0;
         }
@@ -2006,12 +2006,12 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         if ((width / height >= 1.9f && width / height <= 2.1f) || (height / width >= 1.9f && height / width <= 2.1f))
         {
-            float m_scaleScreen = 1;
-            int temp_max = Screen.height >= Screen.width ? Screen.width : Screen.height;
-            if (temp_max >= 1080)
+            float scaleScreen = 1;
+            int short_side = Screen.height >= Screen.width ? Screen.width : Screen.height;
+            if (short_side >= 1080)
             {
-                m_scaleScreen = 1080f / temp_max;
-                scale = 0.5916f * m_scaleScreen;
+                scaleScreen = 1080f / short_side;
+                scale = 0.5916f * scaleScreen;
                 screenModeInstance = GTUIManagerBase.screenMode.maxScreen;
             }
         }
